@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class SoundManager : MonoBehaviour {
+
+	public AudioObject soundObject;
+	public AudioClip money;
+	public AudioClip carCrash;
+	public AudioClip boost;
+	
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	/// <summary>
+	/// Each call creates a separate AudioObject at pos, so sounds can overlap.
+	/// </summary>
+	public void addSound(Vector3 pos,AudioClip clip){
+		AudioObject g=(AudioObject)Instantiate(soundObject,pos,Quaternion.identity);
+		g.init(clip);
+		
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
