@@ -195,8 +195,12 @@ public class DynamicAds : MonoBehaviour
     {
         this.gameObject.transform.localScale = this.largeScale;
 
-        // A full-screen advert hides itself on tap, but the click is still logged and the URL
-        // opened.
+		GoogleAnalytics.Instance.LogEvent ("House Ad Clicked", slotIdReference, url, 0);
+        Debug.Log("Advert URL: " + url);
+        AVHouseAdInterface.OpenHouseAdUrl(url, this.slotIdReference);
+
+        // A full-screen advert hides itself after the click is logged and the URL opened, since
+        // hiding loads the next slot's advert.
         if (loadedAd)
         {
             if (this.meshRender.enabled)
@@ -207,10 +211,6 @@ public class DynamicAds : MonoBehaviour
                 }
             }
         }
-
-		GoogleAnalytics.Instance.LogEvent ("House Ad Clicked", slotIdReference, url, 0);
-        Debug.Log("Advert URL: " + url);
-        AVHouseAdInterface.OpenHouseAdUrl(url, this.slotIdReference);
     }
 
     void OnMouseUp()

@@ -115,6 +115,7 @@ public class GarageHandler : MonoBehaviour {
             this.currentCar.price = 0;
             this.carSelection[carActive].price = 0;
             this.carSelection[carActive].textures[carTextureID].price = 0;
+            this.currentCar.textures[carTextureID].price = 0;
             this.selectCar();
             this.updatePrice();
         }
