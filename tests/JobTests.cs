@@ -187,11 +187,10 @@ public class JobTests : SceneTest
     public void EverySecondTopRestartQueuesAnAdAndTheThirdRestartAsksForARating()
     {
         StartRace();
-        Run("press restart_top");
+        Run("press restart", "press restart_top");
         Assert.False(Main.showAdvert);
         Run("press restart_top");
         Assert.True(Main.showAdvert);
-        Run("press restart_top");
         Assert.True(scene.game.rateScreen.activeSelf);
         Assert.False(scene.game.gameUI.activeSelf);
     }
