@@ -267,7 +267,10 @@ public class Scene
             case "enter":
                 if (target != null && target.GetComponent<Collider>().enabled)
                 {
+                    // The result popup shows only briefly, so a changed one is printed at once.
+                    string result = game.resultText.text;
                     target.SendMessage("OnTriggerEnter", Main.instance.carControl.collider);
+                    if (game.resultText.text != result) Console.WriteLine("popup: " + game.resultText.text);
                 }
                 break;
             case "tilt":
