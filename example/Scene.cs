@@ -200,6 +200,7 @@ public class Scene
         ad.autoIncrementAd = true;
         ad.closeButton = Button("ad_close", g.transform);
         ad.closeButton.SetActive(false);
+        ad.closeButton.AddComponent<tk2dButton>().ButtonUpEvent += button => ad.Hide();
     }
 
     GameObject Make(string name, Transform parent, Vector3 localPosition)
