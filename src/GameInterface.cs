@@ -32,6 +32,7 @@ public class GameInterface : MonoBehaviour {
     public float timerDisplay;
     private int coinTarget;
     private int coinAdd;
+    private int startMoney;
 
     private Vector3 initPos = new Vector3(-36f, 7, -21);
     private Quaternion initRot = Quaternion.Euler(new Vector3(357, 201f, 0));
@@ -142,10 +143,12 @@ public class GameInterface : MonoBehaviour {
 
         Main.instance.raceCam.enabled = true;
 
-        // There are 15 s to reach the first checkpoint. Coin milestones restart at 5.
+        // There are 15 s to reach the first checkpoint. Coin milestones restart at 5 and count the
+        // money collected from here on.
         this.timeLeft = 15f;
         this.coinTarget = 5;
         this.coinAdd = 5;
+        this.startMoney = Main.instance.money;
 
         this.canGameOver = true;
         Main.instance.saveData();
@@ -188,8 +191,8 @@ public class GameInterface : MonoBehaviour {
         Main.instance.money += num;
         this.moneyText.text = Main.instance.money + "";
         // Only one milestone fires per call. Milestones go 5, 10, 20, 35, 55, because the step
-        // grows by 5 each time.
-        if (Main.instance.money >= this.coinTarget)
+        // grows by 5 each time. They count the money collected in this race, not the savings.
+        if (Main.instance.money - this.startMoney >= this.coinTarget)
         {
             // The notification is shown before the target is raised, so it displays the target
             // just reached.

@@ -150,7 +150,7 @@ public class JobTests : SceneTest
         Run("enter coin");
         Assert.Equal(51, scene.main.money);
         Assert.Equal("51", scene.game.moneyText.text);
-        Assert.Equal("_5_Reached", scene.game.resultText.text);
+        Assert.Equal("", scene.game.resultText.text);
         Assert.Equal(1, Printed("sound: coin"));
         Assert.Equal(5, scene.game.coins.Count(c => c.gameObject.activeSelf));
         Run("press restart");
@@ -253,6 +253,7 @@ public class JobTests : SceneTest
     {
         Assert.True(scene.ad.renderer.enabled && scene.ad.closeButton.activeSelf);
         Assert.Equal("kartrally.png", scene.ad.renderer.material.mainTexture.name);
+        Assert.Equal(scene.ad.renderer.bounds.size.y, scene.ad.GetComponent<BoxCollider>().size.z * scene.ad.transform.localScale.z, 4);
         Vector3 normal = scene.ad.transform.localScale;
         scene.ad.isFullScreen = false;
         Run("touch ad");

@@ -59,7 +59,6 @@ public class RuleTests : SceneTest
     public void CoinMilestonesComeAtFiveTenAndTwenty()
     {
         StartRace();
-        scene.main.money = 0;
         scene.game.coinCollect(4);
         Assert.Equal("", scene.game.resultText.text);
         scene.game.coinCollect(1);
@@ -92,6 +91,11 @@ public class RuleTests : SceneTest
         Assert.Equal("trucks.png", scene.ad.renderer.material.mainTexture.name);
         Run("touch ad");
         Assert.Equal(1, Printed("open URL: market://details?id=com.example.trucks"));
+        Assert.Equal("kartrally.png", scene.ad.renderer.material.mainTexture.name);
+
+        foreach (string slot in new[] { "1", "Fallback", "2", "3" })
+            AVHouseAdManager.Manager.GetAdvertAtSlot("AndroidGameRoundup" + slot).adURL = "com.evratro.stuntdrift";
+        DynamicAds.refreshAdvert();
         Assert.Equal("kartrally.png", scene.ad.renderer.material.mainTexture.name);
     }
 }
