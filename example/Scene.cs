@@ -189,8 +189,11 @@ public class Scene
 
     void BuildHouseAd()
     {
+        // A flat mesh turned to face the camera: its depth axis is the advert's height on screen.
         GameObject g = Make("ad", null, new Vector3(0, -3, 0));
+        g.transform.localRotation = Quaternion.Euler(270, 0, 0);
         Renderer mesh = g.AddComponent<MeshRenderer>();
+        mesh.size = new Vector3(1, 0, 1);
         mesh.material = new Material();
         mesh.enabled = false;
         g.AddComponent<BoxCollider>().enabled = false;

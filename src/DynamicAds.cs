@@ -36,6 +36,7 @@ public class DynamicAds : MonoBehaviour
     public bool isFullScreen = false;
 
     private int currentQueue = 0;
+    private int reloadDepth = 0;
 
     private bool showAd = false;
 
@@ -106,11 +107,13 @@ public class DynamicAds : MonoBehaviour
 
     /// <summary>
     /// Steps circularly to the next downloaded slot and passes over one whose name contains
-    /// "Fallback". With an empty list it does nothing.
+    /// "Fallback". With an empty list it does nothing. A reload that falls back again, as when every
+    /// slot holds the excluded advert, stops once it has stepped through the whole list.
     /// </summary>
     private void reloadAdvert()
     {
-        if (this.slotsList.Count > 0) {
+        if (this.slotsList.Count > 0 && this.reloadDepth < this.slotsList.Count) {
+            this.reloadDepth++;
             this.currentQueue = (this.currentQueue + 1) % slotsList.Count;
             this.slotIdReference = slotsList [currentQueue];
             if(slotIdReference.Contains("Fallback"))
@@ -120,6 +123,7 @@ public class DynamicAds : MonoBehaviour
             }
 
             this.ReloadAdWithSlotId (this.slotIdReference);
+            this.reloadDepth--;
         }
     }
 
@@ -151,7 +155,7 @@ public class DynamicAds : MonoBehaviour
         this.normalScale = scale;
         // The scale is 10% larger while pressed.
         this.largeScale = normalScale * 1.1f;
-        this.boxCollider.size = new Vector3(meshRender.bounds.size.x / normalScale.x, 1f, meshRender.bounds.size.y / normalScale.y);
+        this.boxCollider.size = new Vector3(meshRender.bounds.size.x / normalScale.x, 1f, meshRender.bounds.size.y / normalScale.z);
     }
 
     private void AdvertIsAvailable()

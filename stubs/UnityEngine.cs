@@ -641,14 +641,25 @@ namespace UnityEngine
 
     public class MeshCollider : Collider { }
 
-    /// <summary>size is the stand-in's mesh size; bounds scale it by the object's own scale.</summary>
+    /// <summary>size is the stand-in's mesh size; bounds scale it by the object's own scale and turn it with the
+    /// object, giving the box that holds it in world axes.</summary>
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material material;
         public Vector3 size = Vector3.one;
 
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(size, transform.localScale)); } }
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 s = Vector3.Scale(size, transform.localScale);
+                Quaternion r = transform.rotation;
+                Vector3 x = r * new Vector3(s.x, 0, 0), y = r * new Vector3(0, s.y, 0), z = r * new Vector3(0, 0, s.z);
+                return new Bounds(transform.position, new Vector3(Math.Abs(x.x) + Math.Abs(y.x) + Math.Abs(z.x),
+                    Math.Abs(x.y) + Math.Abs(y.y) + Math.Abs(z.y), Math.Abs(x.z) + Math.Abs(y.z) + Math.Abs(z.z)));
+            }
+        }
     }
 
     public class MeshRenderer : Renderer { }
