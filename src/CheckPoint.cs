@@ -34,8 +34,8 @@ public class CheckPoint : MonoBehaviour
     }
 
     /// <summary>
-    /// The rating comes from the time left on entry: under 0.1 s gives notification 0, under 0.25 s
-    /// gives 1, otherwise 2.
+    /// The rating comes from the time left on entry: under 0.1 s gives CHECKPOINT_OK, under 0.25 s
+    /// gives CHECKPOINT_GOOD, otherwise CHECKPOINT_GREAT.
     /// </summary>
     void OnTriggerEnter(Collider col)
     {
@@ -43,15 +43,15 @@ public class CheckPoint : MonoBehaviour
         {
             if (Main.instance.gameScreen.timeLeft < 0.1f)
             {
-                Main.instance.gameScreen.showNotif(0);
+                Main.instance.gameScreen.showNotif(GameInterface.CHECKPOINT_OK);
             }
             else if (Main.instance.gameScreen.timeLeft < 0.25f)
             {
-                Main.instance.gameScreen.showNotif(1);
+                Main.instance.gameScreen.showNotif(GameInterface.CHECKPOINT_GOOD);
             }
             else
             {
-                Main.instance.gameScreen.showNotif(2);
+                Main.instance.gameScreen.showNotif(GameInterface.CHECKPOINT_GREAT);
             }
 
             // This runs before the timer is refilled. After the last checkpoint it shows the
