@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 public class Main : MonoBehaviour {
 
 	public GameObject sparks;
-	public int controlType=2;//0 is keypad
+	public int controlType=GamePadControl.WHEEL;
 
 	public int[] vehicleCost;
 	public int[] vehicleSkin;
@@ -395,20 +395,19 @@ public class Main : MonoBehaviour {
 			
 			break;
 			
-		// controlType is 1 for tilt, 0 for keypad and 2 for wheel. Each choice then opens the
-		// garage.
+		// Each control choice sets controlType and then opens the garage.
 		case "set_tilt":	
-			controlType=1;
+			controlType=GamePadControl.ACCELEROMETER;
 			registerPress("view_garage");
 			break;
 			
 		case "set_keypad":	
-			controlType=0;
+			controlType=GamePadControl.BUTTON;
 			registerPress("view_garage");
 			break;
 			
 		case "set_wheel":	
-			controlType=2;
+			controlType=GamePadControl.WHEEL;
 			registerPress("view_garage");
 			break;
 			
