@@ -146,7 +146,6 @@ public class DynamicAds : MonoBehaviour
         // texture on a 1-unit mesh gives 5.12 times scaleAd.
         this.transform.localScale = new Vector3(1f,1f,1f);
         meshRender.material.mainTexture = texture;
-        Vector2 newDims = new Vector2 (texture.width * 0.9f, texture.height * 0.9f);
 
         float width = texture.width / (100f * meshRender.bounds.size.x);
         float height = texture.height / (100f * meshRender.bounds.size.y);
@@ -267,7 +266,7 @@ public class DynamicAds : MonoBehaviour
                 houseadSlotWithNumber = adSlotPrefix + nextHouseAdIncrement;
             }
 
-            this.ReloadAdWithSlotId(adSlotPrefix + nextHouseAdIncrement);
+            this.ReloadAdWithSlotId(houseadSlotWithNumber);
         }
     }
 
