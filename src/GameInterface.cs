@@ -56,15 +56,15 @@ public class GameInterface : MonoBehaviour {
                 // 15.7 and 31.3.
                 int num = (int)(dif.magnitude / from.coinDistance);
 
-                Vector3 incrnum = dif / num;
+                Vector3 step = dif / num;
 
                 // A gap shorter than coinDistance gives num 0 and no coins. The last checkpoint
                 // has no next one, so it never generates coins.
                 for (int j = 0; j < num; j++)
                 {
-                    Vector3 _pos = from.transform.position + (incrnum * j);
-                    _pos.y -= 5;
-                    CoinHandler coin = (CoinHandler)Instantiate(coinSource, _pos, from.transform.rotation);
+                    Vector3 pos = from.transform.position + (step * j);
+                    pos.y -= 5;
+                    CoinHandler coin = (CoinHandler)Instantiate(coinSource, pos, from.transform.rotation);
                     coin.transform.parent = this.transform;
                 }
             }
