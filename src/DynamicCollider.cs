@@ -42,7 +42,7 @@ public class DynamicCollider : MonoBehaviour
 
                 // The check interval grows with distance: 140 units away gives 2 s, 30 units gives
                 // about 0.43 s.
-                this.detectionDelay = dir.magnitude / 70f;
+                this.detectionDelay = mag / 70f;
 
                 if (mag <= this.range)
                 {
