@@ -16,8 +16,8 @@ public class SoundManager : MonoBehaviour {
 	/// Each call creates a separate AudioObject at pos, so sounds can overlap.
 	/// </summary>
 	public void addSound(Vector3 pos,AudioClip clip){
-		AudioObject g=(AudioObject)Instantiate(soundObject,pos,Quaternion.identity);
-		g.init(clip);
+		AudioObject sound=(AudioObject)Instantiate(soundObject,pos,Quaternion.identity);
+		sound.init(clip);
 		
 	}
 	
