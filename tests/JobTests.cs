@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job of shared/SPEC.md, run through the example's scene.</summary>
+/// <summary>One test for each thing the game must do, run through the example's scene.</summary>
 public class JobTests : SceneTest
 {
     [Fact]
